@@ -120,9 +120,8 @@ public class AdmobLoadAds : MonoBehaviour {
         }
         AdRequest request = builder.Build();
 
-        // This clears the rewarded flag, not the interstitial one, so a ready rewarded video is
-        // reported as not loaded once an interstitial request starts.
-        admobRewardLoaded = false;
+        // The interstitial is not loaded until HandleInterstitialLoaded reports it.
+        admodInterLoaded = false;
         print("AdsLog: Admob Interstitial start load");
         admobInterLoading = true;
 

@@ -402,6 +402,7 @@ public class AdsManager : MonoBehaviour {
     }
     public void buttonRewardCLick()
     {
+        ShowReward();
     }
     #endregion
 

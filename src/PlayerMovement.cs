@@ -42,6 +42,8 @@ public class PlayerMovement : MonoBehaviour
 
     private void OnEnable()
     {        
+        EasyTouch.On_Drag -= On_Drag;
+        EasyTouch.On_Drag += On_Drag;
     }
 
     public void On_Drag(Gesture gesture)
@@ -55,6 +57,7 @@ public class PlayerMovement : MonoBehaviour
 
     private void OnDestroy()
     {
+        EasyTouch.On_Drag -= On_Drag;
     }
 
     private void Start()

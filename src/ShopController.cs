@@ -93,6 +93,7 @@ public class ShopController : MonoBehaviour
     /// </summary>
     private void OnEnable()
     {
+        UpdateListMaterial();
         InitSkinOjbectToString();
         UpdateCoin();
     }
@@ -105,8 +106,7 @@ public class ShopController : MonoBehaviour
 
     public void UpdateListMaterial()
     {
-        // Until this runs, listMatSkin is empty, and PreviewModel or PreviewAtIndex throws for any
-        // equipped item.
+        // OnEnable runs this first, so PreviewModel and PreviewAtIndex find the materials.
         listMatSkin = GetComponentInParent<InitSkinComponent>().listMat;
     }
 

@@ -1,0 +1,74 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using Assets.SimpleAndroidNotifications;
+using GoogleMobileAds.Api;
+using UnityEngine;
+using UnityEngine.Advertisements;
+using UnityEngine.Purchasing;
+using UnityEngine.UI;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+/// <summary>Starts the app as a new process would and reads what it shows.</summary>
+public static class App
+{
+    public static void Launch(int seed = 1, string remoteConfig = null)
+    {
+        SetStatic(typeof(SceneController), "isReset", false);
+        SceneController.isMuteMusic = false;
+        SceneController.isMuteSound = false;
+        SetStatic(typeof(FacebookLoadAds), "ntry", 0);
+        SetStatic(typeof(RewardBasedVideoAd), "instance", new RewardBasedVideoAd());
+        Advertisement.ready = true;
+        Advertisement.result = ShowResult.Finished;
+        UnityPurchasing.Owned.Clear();
+        NotificationManager.Scheduled.Clear();
+        UnityEngine.Random.InitState(seed);
+        EngineHost.Echo = false;
+        Host.Launch(remoteConfig);
+    }
+
+    static void SetStatic(Type type, string field, object value)
+    {
+        type.GetField(field, BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public).SetValue(null, value);
+    }
+
+    public static void Run(params string[] lines)
+    {
+        foreach (string line in lines) Host.Execute(line);
+    }
+
+    public static T Get<T>(string objectName = null) where T : Component
+    {
+        foreach (GameObject g in EngineHost.Objects())
+        {
+            T c = g.GetComponent<T>();
+            if (c != null && (objectName == null || g.name == objectName)) return c;
+        }
+        return null;
+    }
+
+    public static T Field<T>(object target, string name)
+    {
+        return (T)target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(target);
+    }
+
+    public static string Text(string objectName) { return Get<Text>(objectName).text; }
+    public static SceneController Scene { get { return Get<SceneController>(); } }
+    public static GameManager Manager { get { return Get<GameManager>(); } }
+    public static List<GameObject> Enemies { get { return Manager.enemyPool.listUsed; } }
+    public static List<string> NameTags
+    {
+        get
+        {
+            return EngineHost.Objects().Where(g => g.activeInHierarchy && g.GetComponent<EnemyName>() != null)
+                .Select(g => g.transform.GetChild(0).GetComponent<Text>().text).ToList();
+        }
+    }
+
+    public static bool Logged(string part) { return EngineHost.Log.Any(l => l.Contains(part)); }
+    public static IEnumerable<string> Errors { get { return EngineHost.Log.Where(l => l.StartsWith("ERROR")); } }
+}
