@@ -77,12 +77,12 @@ public static class Host
     {
         T any = null;
         foreach (GameObject g in EngineHost.Objects())
-        {
-            T c = g.GetComponent<T>();
-            if (c == null || !which(c)) continue;
-            if (g.activeInHierarchy) return c;
-            any = any ?? c;
-        }
+            foreach (Component found in EngineHost.Components(g))
+            {
+                if (!(found is T c) || !which(c)) continue;
+                if (g.activeInHierarchy) return c;
+                any = any ?? c;
+            }
         return any;
     }
 

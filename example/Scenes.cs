@@ -227,7 +227,7 @@ public static class Scenes
         GameObject gameUi = Go("GameUI", uiButton);
         GameObject skillBtn = Go("BtnSkill", gameUi);
         skillBtn.AddComponent<Animator>();
-        Image skillFill = Go("SkillFill", skillBtn).AddComponent<Image>();
+        Image skillFill = Go("ActiveSkillFill", skillBtn).AddComponent<Image>();
         skillFill.fillAmount = 0;
         GameObject skillFx = Go("EffectSkill", gameUi, false);
         GameObject startUi = Go("UIStartGame", canvas);

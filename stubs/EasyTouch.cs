@@ -19,7 +19,5 @@ namespace HedgehogTeam.EasyTouch
         {
             On_Drag?.Invoke(new Gesture { startPosition = start, position = end });
         }
-
-        public static int Listeners { get { return On_Drag == null ? 0 : On_Drag.GetInvocationList().Length; } }
     }
 }

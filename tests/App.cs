@@ -69,6 +69,35 @@ public static class App
         }
     }
 
+    /// <summary>Starts with the remote config serving this enemy range.</summary>
+    public static void LaunchWithEnemies(int min, int max, int seed = 1)
+    {
+        string file = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "remote_config_" + min + "_" + max + ".json");
+        string served = System.IO.File.ReadAllText(System.IO.Path.Combine(AppContext.BaseDirectory, "remote_config.json"));
+        System.IO.File.WriteAllText(file, served.Replace("\"max_enemy\": 16", "\"max_enemy\": " + max).Replace("\"min_enemy\": 8", "\"min_enemy\": " + min));
+        Launch(seed, file);
+        Run("wait 1");
+    }
+
+    /// <summary>Half the width of the arena's floor now.</summary>
+    public static float ArenaHalfWidth
+    {
+        get
+        {
+            GameObject floor = EngineHost.Objects().First(g => g.name == "Ground" && g.activeInHierarchy);
+            return floor.transform.lossyScale.x * floor.GetComponent<BoxCollider>().size.x / 2;
+        }
+    }
+
+    public static void Place(GameObject ball, float x, float z)
+    {
+        ball.transform.position = new Vector3(x, 0.5f, z);
+        ball.GetComponent<Rigidbody>().velocity = Vector3.zero;
+    }
+
+    public static GameObject Player { get { return Scene.Player; } }
+    public static Infomation Info(GameObject ball) { return ball.GetComponent<Infomation>(); }
+
     public static bool Logged(string part) { return EngineHost.Log.Any(l => l.Contains(part)); }
     public static IEnumerable<string> Errors { get { return EngineHost.Log.Where(l => l.StartsWith("ERROR")); } }
 }
