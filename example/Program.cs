@@ -119,7 +119,10 @@ public static class Host
         EngineHost.Call(target, method, values);
     }
 
-    /// <summary>Every active Text (with its screen position when it follows a ball), fill and GUI label, and the balls.</summary>
+    /// <summary>
+    /// Every active Text (with its screen position when it follows a ball), fill, sprite, field, last animator
+    /// trigger and GUI label, the cats' and worn accessories' materials, and the balls.
+    /// </summary>
     public static string ScreenText()
     {
         StringBuilder sb = new StringBuilder("== screen ==\n");
@@ -136,6 +139,14 @@ public static class Host
             }
             Image image = g.GetComponent<Image>();
             if (image != null && g.name.EndsWith("Fill")) sb.AppendLine(string.Format("fill {0}: {1:0.00}", path, image.fillAmount));
+            if (image != null && image.sprite != null) sb.AppendLine("image " + path + ": " + image.sprite.name);
+            InputField field = g.GetComponent<InputField>();
+            if (field != null) sb.AppendLine("field " + path + ": " + field.text);
+            Animator animator = g.GetComponent<Animator>();
+            if (animator != null && animator.triggers.Count > 0) sb.AppendLine("animator " + path + ": " + animator.triggers[animator.triggers.Count - 1]);
+            MeshRenderer mesh = g.GetComponent<MeshRenderer>();
+            if (mesh != null && mesh.sharedMaterial != null && (g.name.StartsWith("Cat") || path.StartsWith("Skin")))
+                sb.AppendLine("mesh " + path + ": " + mesh.sharedMaterial.name);
             if (g.GetComponent<Infomation>() != null && g.GetComponent<Rigidbody>() != null)
                 sb.AppendLine("ball " + g.name + " at " + g.transform.position + " scale " + g.transform.localScale.x.ToString("0.00"));
         }

@@ -151,6 +151,8 @@ public static class Scenes
         GameObject player = BuildBall("Player", gmObj, "ballPlayer");
         player.transform.localPosition = new Vector3(0, 0.5f, 0);
         player.GetComponent<Rigidbody>().isKinematic = true;
+        // Saved inactive: Play shows it, and its first Start then reads the chosen skin.
+        player.SetActive(false);
         PlayerMovement move = player.AddComponent<PlayerMovement>();
         move.ballModel = player.transform.GetChild(0);
         Set(move, "catMesh", player.transform.GetChild(1).GetComponent<MeshRenderer>());
@@ -261,8 +263,6 @@ public static class Scenes
         GameObject names = Go("EnemyNames", canvas);
         GenarateEnemyName namer = names.AddComponent<GenarateEnemyName>();
         Set(namer, "EnemyNamePrefab", namePrefab);
-        GameObject moreCoin = Go("DialogMoreCoin", canvas, false);
-        Label("MoreCoinText", moreCoin, "Watch a video for more coins?");
         GameObject removeAds = Go("DialogRemoveAds", canvas);
         Label("RemoveAdsText", removeAds, "Remove ads?");
         Text debugText = Label("DebugText", canvas);
@@ -279,6 +279,8 @@ public static class Scenes
         Camera shopCam = Go("ShopCamera", shop).AddComponent<Camera>();
         GameObject content = Go("Content", shop);
         Text shopCoin = Label("ShopCoin", shop);
+        GameObject moreCoin = Go("DialogMoreCoin", shop, false);
+        Label("MoreCoinText", moreCoin, "Watch a video for more coins?");
         ShopController shopCtrl = shop.AddComponent<ShopController>();
         Set(shopCtrl, "playerShop", playerShop);
         Set(shopCtrl, "CatPreview", shopCat);

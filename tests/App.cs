@@ -98,6 +98,13 @@ public static class App
     public static GameObject Player { get { return Scene.Player; } }
     public static Infomation Info(GameObject ball) { return ball.GetComponent<Infomation>(); }
 
+    public static Transform Find(this Transform parent, string name)
+    {
+        for (int i = 0; i < parent.childCount; i++)
+            if (parent.GetChild(i).name == name) return parent.GetChild(i);
+        return null;
+    }
+
     public static bool Logged(string part) { return EngineHost.Log.Any(l => l.Contains(part)); }
     public static IEnumerable<string> Errors { get { return EngineHost.Log.Where(l => l.StartsWith("ERROR")); } }
 }
