@@ -86,12 +86,16 @@ public static class Host
         return any;
     }
 
-    /// <summary>A button wired to Type.Method; for a shop item the group and slot pick the item.</summary>
+    /// <summary>
+    /// A button wired to Type.Method; for a shop item the group and slot pick the item. A static method or
+    /// property (no button reaches it) is called as it is, and what it returns is printed.
+    /// </summary>
     static void Tap(string[] words)
     {
         string[] handler = words.Length > 1 ? words[1].Split('.') : new string[0];
         Type type = handler.Length == 2 ? typeof(SceneController).Assembly.GetType(handler[0]) : null;
-        MethodInfo method = type?.GetMethod(handler[1], BindingFlags.Instance | BindingFlags.Public);
+        MethodInfo method = type?.GetMethod(handler[1], BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public)
+            ?? type?.GetProperty(handler[1], BindingFlags.Static | BindingFlags.Public)?.GetMethod;
         if (method == null)
         {
             Console.WriteLine("no handler " + (words.Length > 1 ? words[1] : ""));
@@ -105,8 +109,8 @@ public static class Host
             target = Find<ItemController>(i => i.gameObject.activeInHierarchy && i.index.x == slot.x && i.index.y == slot.y);
             args = new string[0];
         }
-        else target = Find<Component>(c => type.IsInstanceOfType(c));
-        if (target == null)
+        else target = method.IsStatic ? null : Find<Component>(c => type.IsInstanceOfType(c));
+        if (target == null && !method.IsStatic)
         {
             Console.WriteLine("nothing to tap for " + words[1]);
             return;
@@ -114,9 +118,11 @@ public static class Host
         ParameterInfo[] ps = method.GetParameters();
         object[] values = new object[ps.Length];
         for (int i = 0; i < ps.Length; i++)
-            values[i] = i < args.Length ? Convert.ChangeType(args[i], ps[i].ParameterType, CultureInfo.InvariantCulture)
-                : ps[i].ParameterType.IsValueType ? Activator.CreateInstance(ps[i].ParameterType) : null;
-        EngineHost.Call(target, method, values);
+            values[i] = i >= args.Length ? (ps[i].ParameterType.IsValueType ? Activator.CreateInstance(ps[i].ParameterType) : null)
+                : ps[i].ParameterType == typeof(TimeSpan) ? TimeSpan.Parse(args[i], CultureInfo.InvariantCulture)
+                : Convert.ChangeType(args[i], ps[i].ParameterType, CultureInfo.InvariantCulture);
+        object result = EngineHost.Call(target, method, values);
+        if (method.ReturnType != typeof(void)) Console.WriteLine(words[1] + " = " + result);
     }
 
     /// <summary>

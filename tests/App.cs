@@ -69,14 +69,19 @@ public static class App
         }
     }
 
-    /// <summary>Starts with the remote config serving this enemy range.</summary>
-    public static void LaunchWithEnemies(int min, int max, int seed = 1)
+    /// <summary>Starts with the remote config serving the example's values changed by edit.</summary>
+    public static void LaunchWithConfig(Func<string, string> edit, int seed = 1)
     {
-        string file = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "remote_config_" + min + "_" + max + ".json");
         string served = System.IO.File.ReadAllText(System.IO.Path.Combine(AppContext.BaseDirectory, "remote_config.json"));
-        System.IO.File.WriteAllText(file, served.Replace("\"max_enemy\": 16", "\"max_enemy\": " + max).Replace("\"min_enemy\": 8", "\"min_enemy\": " + min));
+        string file = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "remote_config_test.json");
+        System.IO.File.WriteAllText(file, edit(served));
         Launch(seed, file);
         Run("wait 1");
+    }
+
+    public static void LaunchWithEnemies(int min, int max)
+    {
+        LaunchWithConfig(c => c.Replace("\"max_enemy\": 16", "\"max_enemy\": " + max).Replace("\"min_enemy\": 8", "\"min_enemy\": " + min));
     }
 
     /// <summary>Half the width of the arena's floor now.</summary>

@@ -488,7 +488,10 @@ namespace UnityEngine
         public static void Scene(int index, Action build) { Engine.builders[index] = build; }
 
         /// <summary>Loads a scene at once (the app's start).</summary>
-        public static void Load(int index) { Engine.LoadScene(index); }
+        public static void Load(int index)
+        {
+            new Task(() => Engine.LoadScene(index)).RunSynchronously(Engine.scheduler);
+        }
 
         public static void Frame()
         {
@@ -509,13 +512,15 @@ namespace UnityEngine
         }
 
         /// <summary>Calls a handler the way a button does: an exception is logged, not thrown.</summary>
-        public static void Call(object target, MethodInfo method, object[] args)
+        public static object Call(object target, MethodInfo method, object[] args)
         {
+            object result = null;
             new Task(() =>
             {
-                try { method.Invoke(target, args); }
+                try { result = method.Invoke(target, args); }
                 catch (TargetInvocationException e) { Debug.LogError(Engine.Describe(e.InnerException)); }
             }).RunSynchronously(Engine.scheduler);
+            return result;
         }
 
         public static IEnumerable<GameObject> Objects() { return Engine.AllObjects(); }
