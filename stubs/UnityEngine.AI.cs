@@ -15,14 +15,13 @@ namespace UnityEngine.AI
 
     public struct NavMeshHit
     {
-        public Vector3 position;
     }
 
     public static class NavMesh
     {
         public static bool Raycast(Vector3 sourcePosition, Vector3 targetPosition, out NavMeshHit hit, int areaMask)
         {
-            hit = new NavMeshHit { position = targetPosition };
+            hit = new NavMeshHit();
             return false;
         }
     }

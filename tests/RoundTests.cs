@@ -39,7 +39,7 @@ public class RoundTests
     {
         App.LaunchWithEnemies(1, 2);
         App.Run("tap SceneController.Play", "wait 1.5", "drag 0 200", "wait 0.5");
-        Assert.Equal(0, App.Player.transform.rotation.eulerAngles.y, 0);
+        Assert.Equal(0, App.Heading, 0);
         Rigidbody body = App.Player.GetComponent<Rigidbody>();
         Assert.True(body.velocity.z > 1.5f && System.Math.Abs(body.velocity.x) < 0.2f);
         // Disabled and enabled again, the player still takes each drag once.
@@ -49,7 +49,7 @@ public class RoundTests
             System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).GetValue(null);
         Assert.Single(handlers.GetInvocationList());
         App.Run("drag 200 0", "wait 0.2");
-        Assert.Equal(90, App.Player.transform.rotation.eulerAngles.y, 0);
+        Assert.Equal(90, App.Heading, 0);
         Assert.True(body.velocity.x > 1.5f);
 
         // An enemy right ahead: the bump pushes the player back, away from it, for timeDown seconds.

@@ -106,7 +106,6 @@ namespace UnityEngine
         public Transform transform { get { return gameObject.transform; } }
         public override string name { get { return gameObject.name; } set { gameObject.name = value; } }
         internal override bool Dead { get { return destroyed || gameObject.destroyed; } }
-        public string tag { get { return gameObject.tag; } }
         public bool CompareTag(string t) { return gameObject.tag == t; }
         public T GetComponent<T>() { return gameObject.GetComponent<T>(); }
 

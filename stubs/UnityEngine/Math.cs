@@ -53,17 +53,6 @@ namespace UnityEngine
             float h = deg * Mathf.Deg2Rad / 2, s = (float)Math.Sin(h);
             return new Quaternion(a.x * s, a.y * s, a.z * s, (float)Math.Cos(h));
         }
-        public Vector3 eulerAngles
-        {
-            get
-            {
-                Vector3 f = this * Vector3.forward;
-                float yaw = Mathf.Atan2(f.x, f.z) * Mathf.Rad2Deg;
-                float pitch = -(float)Math.Asin(Mathf.Clamp(f.y, -1, 1)) * Mathf.Rad2Deg;
-                return new Vector3(pitch, (yaw + 360) % 360, 0);
-            }
-        }
-
         /// <summary>Looks along forward with y up (no roll).</summary>
         public static Quaternion LookRotation(Vector3 forward)
         {
@@ -118,8 +107,6 @@ namespace UnityEngine
         public static float Atan2(float y, float x) { return (float)Math.Atan2(y, x); }
         public static float Clamp(float v, float min, float max) { return v < min ? min : v > max ? max : v; }
         public static float Clamp01(float v) { return Clamp(v, 0, 1); }
-        public static float Max(float a, float b) { return Math.Max(a, b); }
-        public static float Abs(float a) { return Math.Abs(a); }
     }
 
     public static class Random

@@ -57,8 +57,6 @@ namespace UnityEngine
     public struct RaycastHit
     {
         public Collider collider;
-        public Vector3 point;
-        public float distance;
     }
 
     public struct Ray
@@ -95,7 +93,7 @@ namespace UnityEngine
                 if (t >= 0 && t <= best)
                 {
                     best = t;
-                    hit = new RaycastHit { collider = c, distance = t, point = origin + d * t };
+                    hit = new RaycastHit { collider = c };
                 }
             }
             return hit.collider != null;
