@@ -10,9 +10,9 @@ public class DemoTests
         App.Launch();
         App.Run("wait 3");
         Assert.True(App.Scene.isDemo);
-        ConfigEnemy config = App.Get<ConfigEnemy>();
+        // The demo starts before the remote config arrives, so ConfigEnemy's defaults (10 to 20) choose.
         int count = App.Enemies.Count;
-        Assert.InRange(count, config.min_enemy, config.max_e - 1);
+        Assert.InRange(count, 10, 19);
         Assert.Equal((count + 1).ToString(), App.Text("AliveNumber"));
         Assert.Equal(count, App.NameTags.Distinct().Count());
         Vector3 before = App.Enemies[0].transform.position;
