@@ -18,7 +18,7 @@ public static class Scenes
         {
             g.transform.SetParent(parent.transform);
             g.transform.localPosition = Vector3.zero;
-            g.transform.localScale = Vector3.one;
+            g.transform.localScale = new Vector3(1, 1, 1);
             g.transform.localRotation = Quaternion.identity;
         }
         if (!active) g.SetActive(false);

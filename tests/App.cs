@@ -90,7 +90,7 @@ public static class App
         get
         {
             GameObject floor = EngineHost.Objects().First(g => g.name == "Ground" && g.activeInHierarchy);
-            return floor.transform.lossyScale.x * floor.GetComponent<BoxCollider>().size.x / 2;
+            return floor.transform.parent.localScale.x * floor.transform.localScale.x * floor.GetComponent<BoxCollider>().size.x / 2;
         }
     }
 
