@@ -377,6 +377,7 @@ public class EnemyMovement : MonoBehaviour
             // Touching the kill zone sends this enemy to KillEnemy and credits the last hitter.
             gameManager.enemyPool.KillEnemy(gameObject);
             IncreasingStrong();
+            gameManager.GetComponentInParent<UIManager>().UpdateAlive(gameManager.enemyPool.listUsed.Count + 1);
         }
     }
 
@@ -462,7 +463,7 @@ public class EnemyMovement : MonoBehaviour
         if (lastHitObject.CompareTag("ballPlayer")) {
             float growSize = (size) / 0.25f;
             // Example: numOfEnemy 5 and size 0.75 give growSize 3 and 40 + 2*3 = 46 degrees.
-            float newAngle = 40 + 10 / gameManager.numOfEnemy * growSize;
+            float newAngle = 40 + 10f / gameManager.numOfEnemy * growSize;
             Camera.main.GetComponent<CameraController>().SetFieldOfView(newAngle);
             audi.PlayOneHit(3, false);
         }

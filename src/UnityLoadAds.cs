@@ -13,6 +13,7 @@ public class UnityLoadAds : MonoBehaviour
         ShowOptions options = new ShowOptions();
         options.resultCallback = HandleInterResult;
         Advertisement.Show("video", options);
+        PlayerPrefsX.SetLong("time_show_ads", GlobalCountDown.currentTimeMillis());
     }
 
     void HandleInterResult(ShowResult result)

@@ -108,6 +108,11 @@ public class BetweenRoundsTests
         Assert.Equal("Hat1", playerHat.GetComponent<MeshRenderer>().sharedMaterial.name);
         Assert.Equal("Hat1", demoHat.GetComponent<MeshRenderer>().sharedMaterial.name);
         Assert.False(App.Player.transform.GetChild(2).GetChild(0).GetChild(1).gameObject.activeSelf);
+
+        // Reopened, the shop shows the first cat again, with its number.
+        App.Run("tap SceneController.OpenShop");
+        Assert.Equal("1/4", App.Text("NumOfSkin"));
+        Assert.Equal(App.Field<Material[]>(shop, "catMatPreview")[0], App.Get<MeshRenderer>("CatPreviewShop").sharedMaterial);
     }
 
     [Fact]

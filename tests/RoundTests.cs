@@ -64,11 +64,12 @@ public class RoundTests
     [Fact]
     public void AnEnemyBumpedOffTheArenaCreditsThePlayer()
     {
-        App.LaunchWithEnemies(2, 3);
+        // More than 10 enemies, so the camera's 10 / enemies must not be cut to a whole number.
+        App.LaunchWithEnemies(11, 12);
         App.Run("tap SceneController.Play", "wait 1.5");
-        GameObject victim = App.Enemies[0], other = App.Enemies[1];
+        GameObject victim = App.Enemies[0];
         float edge = App.ArenaHalfWidth;
-        App.Place(other, 0, -edge + 2);
+        for (int i = 1; i < 11; i++) App.Place(App.Enemies[i], -edge + 2, i * 1.5f - 8);
         App.Place(App.Player, edge - 1.6f, 0);
         App.Place(victim, edge - 0.5f, 0);
         App.Run("drag 200 0", "wait 3");
@@ -80,8 +81,8 @@ public class RoundTests
         Assert.Equal(0.5f, player.size);
         Assert.True(App.Player.transform.localScale.x > 1);
         Assert.Equal("1", App.Text("KillNumber"));
-        Assert.Equal("2", App.Text("AliveNumber"));
-        Assert.Equal(40 + 10 / 2 * 2f, App.Get<Camera>("Main Camera").fieldOfView);
+        Assert.Equal("11", App.Text("AliveNumber"));
+        Assert.Equal(40 + 10f / 11 * 2, App.Get<Camera>("Main Camera").fieldOfView, 3);
         Assert.Empty(App.Errors);
     }
 
@@ -101,6 +102,7 @@ public class RoundTests
         Assert.DoesNotContain(victim, App.Enemies);
         Assert.Equal(0, App.Info(App.Player).countKill);
         Assert.True(App.Logged("Enemy kill Itself"));
+        Assert.Equal("2", App.Text("AliveNumber"));
     }
 
     [Fact]

@@ -75,14 +75,18 @@ public class ServiceTests
         App.Run("wait 3", "tap AdsManager.buttonInterClick");
         Assert.True(App.Logged("UnityAds: show video"));
         Assert.True(App.Logged("Unity inter closed"));
+        // Within the interval (60 s) from that show the game goes straight on.
+        EngineHost.Log.Clear();
+        App.Run("tap AdsManager.buttonInterClick");
+        Assert.False(App.Logged("UnityAds: show"));
 
+        PlayerPrefsX.SetLong("time_show_ads", 0);
         Advertisement.ready = false;
         SceneController before = App.Scene;
         App.Run("tap AdsManager.buttonInterClick");
         Assert.True(App.Logged("fbInter ads Close"));
         Assert.True(before == null);
 
-        // Within the interval (60 s) the game goes straight on.
         EngineHost.Log.Clear();
         App.Run("tap AdsManager.buttonInterClick");
         Assert.False(App.Logged("Interstitial"));
