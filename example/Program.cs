@@ -127,7 +127,7 @@ public static class Host
 
     /// <summary>
     /// Every active Text (with its screen position when it follows a ball), fill, sprite, field, last animator
-    /// trigger and GUI label, the cats' and worn accessories' materials, and the balls.
+    /// trigger and GUI label, the cats' and worn accessories' materials, the main camera's field of view and the balls.
     /// </summary>
     public static string ScreenText()
     {
@@ -153,6 +153,7 @@ public static class Host
             MeshRenderer mesh = g.GetComponent<MeshRenderer>();
             if (mesh != null && mesh.sharedMaterial != null && (g.name.StartsWith("Cat") || path.StartsWith("Skin")))
                 sb.AppendLine("mesh " + path + ": " + mesh.sharedMaterial.name);
+            if (g.CompareTag("MainCamera")) sb.AppendLine(string.Format("camera {0}: field of view {1:0.00}", g.name, g.GetComponent<Camera>().fieldOfView));
             if (g.GetComponent<Infomation>() != null && g.GetComponent<Rigidbody>() != null)
                 sb.AppendLine("ball " + g.name + " at " + g.transform.position + " scale " + g.transform.localScale.x.ToString("0.00"));
         }
