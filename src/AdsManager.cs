@@ -278,7 +278,8 @@ public class AdsManager : MonoBehaviour {
         {
             fetchTask = FirebaseRemoteConfig.FetchAsync(new TimeSpan(36000000000));
         }
-        fetchTask.ContinueWith(FetchComplete);
+        // FetchComplete calls the engine (GetComponent), so it runs on the main thread.
+        fetchTask.ContinueWith(FetchComplete, TaskScheduler.FromCurrentSynchronizationContext());
     }
 
     void FetchComplete(Task fetchTask)

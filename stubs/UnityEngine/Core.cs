@@ -4,7 +4,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Reflection;
-using System.Threading.Tasks;
+using System.Threading;
 
 namespace UnityEngine
 {
@@ -72,6 +72,8 @@ namespace UnityEngine
 
         public T GetComponent<T>()
         {
+            if (Engine.mainThread != null && Thread.CurrentThread != Engine.mainThread)
+                throw new InvalidOperationException("GetComponent can only be called from the main thread.");
             foreach (Component c in components) if (c is T t) return t;
             return default(T);
         }
@@ -188,20 +190,18 @@ namespace UnityEngine
         public readonly List<GameObject> roots = new List<GameObject>();
     }
 
-    /// <summary>Runs continuations of the game's tasks on the frame loop, as on the engine's main thread.</summary>
-    internal class MainThreadScheduler : TaskScheduler
+    /// <summary>The main thread's synchronization context: work posted to it runs on the frame loop.</summary>
+    internal class MainThreadContext : SynchronizationContext
     {
-        internal readonly Queue<Task> queue = new Queue<Task>();
-        protected override void QueueTask(Task task) { lock (queue) queue.Enqueue(task); }
-        protected override bool TryExecuteTaskInline(Task task, bool queued) { return !queued && TryExecuteTask(task); }
-        protected override IEnumerable<Task> GetScheduledTasks() { lock (queue) return queue.ToArray(); }
+        readonly Queue<Action> queue = new Queue<Action>();
+        public override void Post(SendOrPostCallback d, object state) { lock (queue) queue.Enqueue(() => d(state)); }
         internal void Drain()
         {
             while (true)
             {
-                Task t;
-                lock (queue) { if (queue.Count == 0) return; t = queue.Dequeue(); }
-                TryExecuteTask(t);
+                Action a;
+                lock (queue) { if (queue.Count == 0) return; a = queue.Dequeue(); }
+                a();
             }
         }
     }
@@ -221,7 +221,8 @@ namespace UnityEngine
         internal static List<Func<bool>> tweens = new List<Func<bool>>();
         internal static List<Action> sceneOps = new List<Action>();
         internal static Dictionary<int, Action> builders = new Dictionary<int, Action>();
-        internal static MainThreadScheduler scheduler = new MainThreadScheduler();
+        internal static MainThreadContext context = new MainThreadContext();
+        internal static Thread mainThread;
         internal static int frame;
         internal static float fixedAccum;
         static readonly Dictionary<(Type, string), MethodInfo> methods = new Dictionary<(Type, string), MethodInfo>();
@@ -434,7 +435,7 @@ namespace UnityEngine
             List<Action> due = nextFrame;
             nextFrame = new List<Action>();
             foreach (Action a in due) a();
-            scheduler.Drain();
+            context.Drain();
             // The engine promises no order between objects; here the ones made last start first.
             MonoBehaviour[] all = behaviours.ToArray();
             for (int i = all.Length - 1; i >= 0; i--)
@@ -489,12 +490,22 @@ namespace UnityEngine
         /// <summary>Loads a scene at once (the app's start).</summary>
         public static void Load(int index)
         {
-            new Task(() => Engine.LoadScene(index)).RunSynchronously(Engine.scheduler);
+            OnMainThread(() => Engine.LoadScene(index));
         }
 
         public static void Frame()
         {
-            new Task(() => Engine.Frame(FrameTime)).RunSynchronously(Engine.scheduler);
+            OnMainThread(() => Engine.Frame(FrameTime));
+        }
+
+        /// <summary>The calling thread acts as the engine's main thread, with its synchronization context.</summary>
+        static void OnMainThread(Action work)
+        {
+            SynchronizationContext previous = SynchronizationContext.Current;
+            Engine.mainThread = Thread.CurrentThread;
+            SynchronizationContext.SetSynchronizationContext(Engine.context);
+            try { work(); }
+            finally { SynchronizationContext.SetSynchronizationContext(previous); }
         }
 
         public static void Run(float seconds)
@@ -514,11 +525,11 @@ namespace UnityEngine
         public static object Call(object target, MethodInfo method, object[] args)
         {
             object result = null;
-            new Task(() =>
+            OnMainThread(() =>
             {
                 try { result = method.Invoke(target, args); }
                 catch (TargetInvocationException e) { Debug.LogError(Engine.Describe(e.InnerException)); }
-            }).RunSynchronously(Engine.scheduler);
+            });
             return result;
         }
 
