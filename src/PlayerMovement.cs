@@ -50,8 +50,8 @@ public class PlayerMovement : MonoBehaviour
     {
         Vector2 pos = gesture.position - gesture.startPosition;
         // Atan2(x, y) measures from screen-up, so a straight upward drag gives 0 degrees and a
-        // rightward drag 90. The camera term is a quaternion component, not an angle in degrees.
-        float angle = (Mathf.Atan2(pos.x, pos.y) * Mathf.Rad2Deg + Camera.main.transform.rotation.y);
+        // rightward drag 90, turned by the camera's yaw.
+        float angle = (Mathf.Atan2(pos.x, pos.y) * Mathf.Rad2Deg + Camera.main.transform.eulerAngles.y);
         transform.rotation = Quaternion.Euler(Vector3.up * angle);
     }
 

@@ -59,6 +59,15 @@ public class RoundTests
         Assert.True(body.velocity.x < 0);
         App.Run("wait 0.5");
         Assert.True(body.velocity.x > 1.5f);
+
+        // A drag turns by the camera's yaw: trailing the player to the right, the camera looks a little right.
+        App.Place(App.Enemies[0], at.x - 3, at.z - 3);
+        App.Run("wait 1");
+        Vector3 view = App.Get<Camera>("Main Camera").transform.forward;
+        float yaw = (float)(System.Math.Atan2(view.x, view.z) * 180 / System.Math.PI);
+        App.Run("drag 0 200");
+        Assert.True(yaw > 1);
+        Assert.Equal(yaw, App.Heading, 1);
     }
 
     [Fact]

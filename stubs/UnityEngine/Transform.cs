@@ -37,6 +37,20 @@ namespace UnityEngine
 
         public Vector3 forward { get { return rotation * Vector3.forward; } }
 
+        /// <summary>The rotation as Euler angles in degrees, each from 0 to 360, the inverse of Quaternion.Euler.</summary>
+        public Vector3 eulerAngles
+        {
+            get
+            {
+                Quaternion q = rotation;
+                float x = (float)Math.Asin(Math.Max(-1, Math.Min(1, 2 * (q.w * q.x - q.y * q.z))));
+                float y = (float)Math.Atan2(2 * (q.x * q.z + q.w * q.y), 1 - 2 * (q.x * q.x + q.y * q.y));
+                float z = (float)Math.Atan2(2 * (q.x * q.y + q.w * q.z), 1 - 2 * (q.x * q.x + q.z * q.z));
+                return new Vector3(Deg(x), Deg(y), Deg(z));
+            }
+        }
+        static float Deg(float radians) { return (radians * Mathf.Rad2Deg + 360) % 360; }
+
         Vector3 TransformPoint(Vector3 local) { return position + rotation * Vector3.Scale(lossyScale, local); }
         Vector3 InverseTransformPoint(Vector3 world)
         {
