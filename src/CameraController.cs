@@ -105,11 +105,11 @@ public class CameraController : MonoBehaviour
     {
         cam.fieldOfView = size;
 
-        // Example: size 0.75 gives growSize 2 and raises offset.y by 0.5. The rise adds to the
-        // current offset, so each call stacks on earlier ones.
+        // Example: size 0.75 gives growSize 2 and raises offset.y by 0.5; the rise is at most 1. The
+        // rise adds to the current offset, so each call stacks on earlier ones.
         float growSize = (target.GetComponent<Infomation>().size - 0.25f)/0.25f;
         if (growSize * 0.25f > 1) {
-            growSize = 1;
+            growSize = 4;
         }
         offset = new Vector3(offset.x, offset.y + growSize * 0.25f, offset.z);
     }

@@ -81,17 +81,22 @@ public class RoundTests
         for (int i = 1; i < 11; i++) App.Place(App.Enemies[i], -edge + 2, i * 1.5f - 8);
         App.Place(App.Player, edge - 1.6f, 0);
         App.Place(victim, edge - 0.5f, 0);
+        // The victim has bumped off four cats (size 1.25): the player grows past 1.25, and the camera rises by at most 1.
+        App.Info(victim).size = 1.25f;
+        CameraController view = App.Get<CameraController>();
+        float height = view.offset.y;
         App.Run("drag 200 0", "wait 3");
 
         Assert.DoesNotContain(victim, App.Enemies);
         Assert.False(victim.activeSelf);
         Infomation player = App.Info(App.Player);
         Assert.Equal(1, player.countKill);
-        Assert.Equal(0.5f, player.size);
+        Assert.Equal(1.5f, player.size);
         Assert.True(App.Player.transform.localScale.x > 1);
         Assert.Equal("1", App.Text("KillNumber"));
         Assert.Equal("11", App.Text("AliveNumber"));
-        Assert.Equal(40 + 10f / 11 * 2, App.Get<Camera>("Main Camera").fieldOfView, 3);
+        Assert.Equal(40 + 10f / 11 * 6, App.Get<Camera>("Main Camera").fieldOfView, 3);
+        Assert.Equal(height + 1, view.offset.y, 3);
         Assert.Empty(App.Errors);
     }
 
