@@ -97,7 +97,12 @@ public class AdmobLoadAds : MonoBehaviour {
         if (admobInterLoading || admodInterLoaded) return;
 
         string adUnitId = admob_interId;
-        // A new InterstitialAd is created for every request, with fresh handlers attached to it.
+        // A new InterstitialAd is created for every request, with fresh handlers attached to it;
+        // the previous one is destroyed first.
+        if (ad_interstitial != null)
+        {
+            ad_interstitial.Destroy();
+        }
         ad_interstitial = new InterstitialAd(adUnitId);
 
         //Called when an ad request has successfully loaded.

@@ -52,6 +52,9 @@ public class CameraController : MonoBehaviour
         while (sceneController.isDemo)
         {
             yield return new WaitForSeconds(time);
+            if(enemyParent.transform.childCount == 0) {
+                continue;
+            }
 
             int index = Random.Range(0, enemyParent.transform.childCount);
             demoTarget = enemyParent.transform.GetChild(index).gameObject;

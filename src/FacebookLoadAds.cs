@@ -84,6 +84,11 @@ public class FacebookLoadAds : MonoBehaviour
 
     public void FbLoadInterstitial()
     {
+        // The previous interstitial is disposed before a new one replaces it.
+        if (fbInterstitialAd != null)
+        {
+            fbInterstitialAd.Dispose();
+        }
         fbInterstitialAd = new InterstitialAd(fb_interId);
 
         // Register for InterstitialAdDidLoad.

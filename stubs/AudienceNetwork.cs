@@ -48,6 +48,7 @@ namespace AudienceNetwork
         public Action InterstitialAdDidClose;
         public InterstitialAd(string placementId) : base(placementId) { }
         public void LoadAd() { Load(InterstitialAdDidLoad, InterstitialAdDidFailWithError); }
+        public void Dispose() { }
 
         public void Show()
         {
