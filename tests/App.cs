@@ -103,10 +103,9 @@ public static class App
     public static GameObject Player { get { return Scene.Player; } }
 
     /// <summary>The player's heading in degrees from +z toward +x.</summary>
-    public static float Heading
-    {
-        get { Vector3 f = Player.transform.forward; return (float)(Math.Atan2(f.x, f.z) * 180 / Math.PI); }
-    }
+    public static float Heading { get { return Yaw(Player.transform); } }
+    /// <summary>Where t faces, in degrees from +z toward +x.</summary>
+    public static float Yaw(Transform t) { Vector3 f = t.forward; return (float)(Math.Atan2(f.x, f.z) * 180 / Math.PI); }
     public static Infomation Info(GameObject ball) { return ball.GetComponent<Infomation>(); }
 
     public static Transform Find(this Transform parent, string name)

@@ -63,8 +63,7 @@ public class RoundTests
         // A drag turns by the camera's yaw: trailing the player to the right, the camera looks a little right.
         App.Place(App.Enemies[0], at.x - 3, at.z - 3);
         App.Run("wait 1");
-        Vector3 view = App.Get<Camera>("Main Camera").transform.forward;
-        float yaw = (float)(System.Math.Atan2(view.x, view.z) * 180 / System.Math.PI);
+        float yaw = App.Yaw(App.Get<Camera>("Main Camera").transform);
         App.Run("drag 0 200");
         Assert.True(yaw > 1);
         Assert.Equal(yaw, App.Heading, 1);
