@@ -50,7 +50,7 @@ public class FacebookLoadAds : MonoBehaviour
 
         Fbbanner.Register(gameObject);
         // The banner is shown only once loaded, at the position passed to this request.
-        Fbbanner.AdViewDidLoad = (((() =>
+        Fbbanner.AdViewDidLoad = (() =>
         {
             print("AdsLog: FB banner loaded");
 
@@ -63,7 +63,7 @@ public class FacebookLoadAds : MonoBehaviour
             {
                 Fbbanner.Show(AdPosition.TOP);
             }
-        })));
+        });
 
         Fbbanner.AdViewDidFailWithError = ((string error) =>
         {
@@ -93,16 +93,16 @@ public class FacebookLoadAds : MonoBehaviour
 
         // Register for InterstitialAdDidLoad.
         fbInterstitialAd.Register(gameObject);
-        fbInterstitialAd.InterstitialAdDidLoad = (((() =>
+        fbInterstitialAd.InterstitialAdDidLoad = (() =>
         {
             print("AdsLog: FB Interstitial ad loaded.");
             fbInterLoaded = true;
-        })));
+        });
 
         // Register for InterstitialAdDidFailWithError, and retry with the Admob ads while FB load error
         fbInterstitialAd.InterstitialAdDidFailWithError = ((string error) =>
         {
-            print( ("AdsLog: FB Interstitial failed to load with error: " + error));
+            print("AdsLog: FB Interstitial failed to load with error: " + error);
             // On failure the interstitial is requested from AdMob; fbInterLoaded stays false.
             adsManager.AdmobRequestInterstitial();
         });
