@@ -190,8 +190,7 @@ public class AdmobLoadAds : MonoBehaviour {
         }
 
 
-        string adUnitId;
-        adUnitId = admob_RewardId;
+        string adUnitId = admob_RewardId;
 
         // Create an ad request.
         var builder = new AdRequest.Builder();

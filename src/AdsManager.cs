@@ -268,7 +268,7 @@ public class AdsManager : MonoBehaviour {
         ConfigSettings settings = new ConfigSettings();
         settings.IsDeveloperMode = true;
         UnityEngine.Debug.Log("Fetching data...");
-        System.Threading.Tasks.Task fetchTask = null;
+        Task fetchTask = null;
         if (settings.IsDeveloperMode)
         {
             // A zero cache expiration asks for fresh values on every fetch, subject to Firebase

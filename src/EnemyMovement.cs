@@ -461,7 +461,7 @@ public class EnemyMovement : MonoBehaviour
         lastHitObject.GetComponent<Infomation>().UpdateInformation(size);
 
         if (lastHitObject.CompareTag("ballPlayer")) {
-            float growSize = (size) / 0.25f;
+            float growSize = size / 0.25f;
             // Example: numOfEnemy 5 and size 0.75 give growSize 3 and 40 + 2*3 = 46 degrees.
             float newAngle = 40 + 10f / gameManager.numOfEnemy * growSize;
             Camera.main.GetComponent<CameraController>().SetFieldOfView(newAngle);

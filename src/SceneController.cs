@@ -132,8 +132,6 @@ public class SceneController : MonoBehaviour
         indexSkinPlayer = PlayerPrefs.GetInt(key_skin_player);
         CatPreview.sharedMaterial = gameManager.CatMat[indexSkinPlayer];
 
-        ShopController.SkinObject skin = new ShopController.SkinObject();
-
         // Must run before LoadSkin, which reads initSkinComponent.listMat.
         initSkinComponent.InitListMaterial();
 

@@ -246,8 +246,6 @@ public class ShopController : MonoBehaviour
                     listItemObj[i][j].transform.GetChild(1).GetChild(0).gameObject.SetActive(false);
                 }
             }
-
-            var indexSkinDefault = skin.listSkinComponent[i].indexDefault;
         }
 
         PreviewModel();
