@@ -51,14 +51,14 @@ public class GameManager : MonoBehaviour
     public void DeadEffect(Vector3 pos)
     {
         // Reuse the first inactive dead effect. If all are active, nothing is shown.
-        GameObject temp = deadEffect.transform.GetChild(0).gameObject;
-        for(int i = 0 ; i < temp.transform.childCount ; i++)
+        GameObject effects = deadEffect.transform.GetChild(0).gameObject;
+        for(int i = 0 ; i < effects.transform.childCount ; i++)
         {
-            GameObject deadEffect = temp.transform.GetChild(i).gameObject;
-            if(!deadEffect.activeSelf)
+            GameObject effect = effects.transform.GetChild(i).gameObject;
+            if(!effect.activeSelf)
             {
-                deadEffect.transform.position = pos;
-                deadEffect.SetActive(true);
+                effect.transform.position = pos;
+                effect.SetActive(true);
                 return;
             }
         } 
