@@ -139,11 +139,11 @@ public class ShopController : MonoBehaviour
         {
             List<GameObject> list = new List<GameObject>();
 
-            GameObject g = Instantiate(groupItemPrefab, new Vector3(0, 0, 0), Quaternion.identity);
+            GameObject g = Instantiate(groupItemPrefab, Vector3.zero, Quaternion.identity);
             g.transform.SetParent(ContentListItem.transform);
             g.transform.localScale = new Vector3(1, 1, 1);
-            g.transform.localPosition = new Vector3(0, 0, 0);
-            g.transform.localRotation = Quaternion.Euler(new Vector3(0, 0, 0));
+            g.transform.localPosition = Vector3.zero;
+            g.transform.localRotation = Quaternion.identity;
 
             for (int j = 0; j < g.transform.childCount; j++)
             {
